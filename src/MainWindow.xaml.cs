@@ -257,6 +257,50 @@ namespace MicroStudioF
         /// Actual Excel Row
         /// </summary>
         private int m_excelPositionHistory;
+
+        /// <summary>
+        /// Start Excel with a new workbook holding the Measure and History worksheets
+        /// </summary>
+        private void createExcelFile()
+        {
+            m_excelApplication = new Microsoft.Office.Interop.Excel.Application();
+            m_excelApplication.Visible = true;
+            m_excelWorkbook = m_excelApplication.Workbooks.Add(Type.Missing);
+            m_excelSheet = m_excelWorkbook.Worksheets;
+
+            m_excelWorksheetMeasure = (Microsoft.Office.Interop.Excel.Worksheet)m_excelSheet[1];
+            m_excelWorksheetMeasure.Name = "Measure";
+            m_excelWorksheetHistory = (Microsoft.Office.Interop.Excel.Worksheet)m_excelSheet.Add(Type.Missing, m_excelWorksheetMeasure, Type.Missing, Type.Missing);
+            m_excelWorksheetHistory.Name = "History";
+
+            m_excelPositionMeasure = 1;
+            m_excelPositionHistory = 1;
+            m_excelCreated = true;
+        }
+
+        /// <summary>
+        /// Write the shown value and its unit into the next row of Measure
+        /// </summary>
+        private void handleExcelMeasure()
+        {
+            m_excelWorksheetMeasure.get_Range("A" + m_excelPositionMeasure, Type.Missing).Value2 = lblMeasuredValue.Content;
+            m_excelWorksheetMeasure.get_Range("B" + m_excelPositionMeasure, Type.Missing).Value2 = lblMeaseuredValue_unit.Content;
+            m_excelPositionMeasure++;
+        }
+
+        /// <summary>
+        /// Write every history value into the next row of History, one value a column
+        /// </summary>
+        private void handleExcelAll()
+        {
+            int column = 1;
+            foreach (int value in m_measuredValues.ToArray())
+            {
+                m_excelWorksheetHistory.get_Range(getExcelColumnName(column) + m_excelPositionHistory, Type.Missing).Value2 = value;
+                column++;
+            }
+            m_excelPositionHistory++;
+        }
         #endregion
 
         #region connection defaults
