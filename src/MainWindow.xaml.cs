@@ -87,6 +87,11 @@ namespace MicroStudioF
         private static int DISPLAY_TIMER_VALUE = 200;
 
         /// <summary>
+        /// TCP port of the sensor's Ethernet connection
+        /// </summary>
+        private static int ETHERNET_PORT = 10001;
+
+        /// <summary>
         /// Sensor class object
         /// </summary>
         private SensorClass m_sensor;
@@ -371,6 +376,7 @@ namespace MicroStudioF
 
             // Controls initialization
             setControlsDefaults();
+            modeChanger.OnModeChangerClick += new ModeChanger.ModeChangerClickHandler(modeChanger_OnModeChangerClick);
 
             // Read default XML setting file
             m_xmlAppConf = new XMLAppConf(m_defauultAppXmlFile);
@@ -409,6 +415,7 @@ namespace MicroStudioF
 
             cbSerialPort.ItemsSource = SerialPort.GetPortNames();
             cbSerialPort.SelectedValue = m_xmlAppConf.DefaultCom;
+            tbEthernetIp.Text = m_xmlAppConf.DefaultIP;
 
             // Max history values initialization
             m_measuredValues = new Queue<int>(VALUES_HISTORY_SIZE);
@@ -1228,7 +1235,27 @@ namespace MicroStudioF
 
         private void btnEthernetConnect_Click(object sender, RoutedEventArgs e)
         {
-            btnApplyXMLFile_Click(null, null);
+            if (!m_connected)
+            {
+                btnApplyXMLFile_Click(null, null);
+                ConnectionData conn = new ConnectionData(ConnectionType.ETH, tbEthernetIp.Text, ETHERNET_PORT);
+                m_sensor = new SensorClass(conn);
+                connectionDefaults();
+
+                if (m_connected)
+                {
+                    btnEthernetConnect.Content = "Disconnect";
+                    m_xmlAppConf.DefaultIP = tbEthernetIp.Text;
+                    m_xmlAppConf.writeXML();
+                }
+            }
+            else
+            {
+                m_sensor.Disconnect();
+                disconnectionDefaults();
+                btnEthernetConnect.Content = "Connect";
+                m_connected = false;
+            }
         }
 
         private void btnSerialConnect_Click(object sender, RoutedEventArgs e)
