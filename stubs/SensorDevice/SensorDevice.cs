@@ -17,7 +17,7 @@ namespace SensorDevice
         /// <summary>
         /// Measured pixels a profile point, so a value at the edge matches the profile
         /// </summary>
-        public static int PIXELS_A_POINT = 16;
+        private static int PIXELS_A_POINT = 16;
 
         private int m_mode;
         private int m_measuredValue;
