@@ -348,9 +348,13 @@ namespace MicroStudioF
 
                 m_connected = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                // A failed step releases the connection and its handlers again and tells the user.
+                m_sensor.OnMeasuredDataRecieve -= m_sensor_OnMeasuredDataRecieve;
+                m_sensor.OnProfileRecieve -= m_sensor_OnProfileRecieve;
+                m_sensor.Disconnect();
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -464,6 +468,7 @@ namespace MicroStudioF
             m_gestureDone = false;
             m_measuredValueClicked = false;
             m_graphProfileClicked = false;
+            m_stylusDownClicked = false;
         }
 
         /// <summary>
@@ -619,19 +624,20 @@ namespace MicroStudioF
         /// <param name="_sensorData"></param>
         void m_sensor_OnMeasuredDataRecieve(SensorDataFormat _sensorData)
         {
-            // Add value to history and remove if there is more than maximum values
-            m_measuredValues.Enqueue(_sensorData.MeasuredValueX);
-            // The queue is trimmed once it reaches VALUES_HISTORY_SIZE, so it never holds more
-            // than 599 values and the graph shows at most 599 points.
-            if (m_measuredValues.Count == VALUES_HISTORY_SIZE)
-            {
-                m_measuredValues.Dequeue();
-            }
-
             // Draw values and set min max
             this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
             delegate()
             {
+                // Add value to history and remove if there is more than maximum values; on the
+                // UI thread, like every other use of the queue.
+                m_measuredValues.Enqueue(_sensorData.MeasuredValueX);
+                // The queue is trimmed once it reaches VALUES_HISTORY_SIZE, so it never holds more
+                // than 599 values and the graph shows at most 599 points.
+                if (m_measuredValues.Count == VALUES_HISTORY_SIZE)
+                {
+                    m_measuredValues.Dequeue();
+                }
+
                 // Min and max are updated on the UI thread, so a reset from a label tap and a new
                 // reading cannot interleave.
                 m_actualData = _sensorData;
@@ -1072,8 +1078,7 @@ namespace MicroStudioF
         private void tabControlMain_StylusDown(object sender, StylusDownEventArgs e)
         {
             m_tcStartPosition = e.GetPosition(this);
-            // This flag is never cleared, so after the first stylus touch mouse clicks no longer
-            // toggle freeze directly.
+            // Cleared again by the gesture timer, so later mouse clicks toggle freeze directly.
             m_stylusDownClicked = true;
             m_gestureTimer.Start();
         }
@@ -1153,9 +1158,12 @@ namespace MicroStudioF
         private void modeChanger_OnModeChangerClick(int _modeNumber)
         {
             // Min, max and history are cleared so readings from different modes are not mixed.
-            // This needs a sensor; m_sensor is null until a connect.
+            // Without a connection the mode is only saved; connectionDefaults sets it on connect.
             resetHistoryGraph();
-            m_sensor.set_Mode(_modeNumber);
+            if (m_connected)
+            {
+                m_sensor.set_Mode(_modeNumber);
+            }
             m_xmlAppConf.DefaultMode = _modeNumber;
             m_xmlAppConf.writeXML();
         }

@@ -135,12 +135,14 @@ namespace MicroStudioF.Classes
                         }
                     }
                 }
-
-                // Close runs only on success; when an exception is swallowed the reader stays open
-                // until collected.
-                m_reader.Close();
             }
             catch (Exception) { }
+            finally {
+                // Closed on failure too, so the file is not left open.
+                if (m_reader != null) {
+                    m_reader.Close();
+                }
+            }
         }
 
         /// <summary>
@@ -206,7 +208,12 @@ namespace MicroStudioF.Classes
                 // error reported.
                 m_writer.Close();
             }
-            catch (Exception) { }
+            catch (Exception) {
+                // Closed on failure too, so the file is not left locked.
+                if (m_writer != null) {
+                    m_writer.Close();
+                }
+            }
         }
     }
 }

@@ -28,6 +28,7 @@ namespace MicroStudioF.Components
 
         public void processModes(List<Mode> _modes) {
             this.Children.Clear();
+            m_modeLabels.Clear();
             // Labels are placed with left margins; the first is shifted left by Width minus one
             // item width, then each next by 1.5 item widths.
             double offset = 0 - this.Width + m_itemWidth;
@@ -42,14 +43,11 @@ namespace MicroStudioF.Components
                 this.Children.Add(label);
                 offset += m_itemWidth * 1.5;
 
-                // Labels are kept across calls, so calling processModes again adds duplicates and
-                // their handlers.
+                // The list is cleared above, so it holds only the labels of this call.
                 m_modeLabels.Add(label);
             }
 
             foreach (ModeLabel label in m_modeLabels) {
-                // The handler list is rebuilt over every stored label, so labels from earlier
-                // calls are subscribed again.
                 label.OnModeClick += new ModeLabel.ModeClickHandler(label_OnModeClick);
             }
         }
@@ -58,8 +56,10 @@ namespace MicroStudioF.Components
             foreach (ModeLabel label in m_modeLabels) {
 
                 if (label.ActiveMode.ModeNumber == _modeNumber) {
-                    // Other labels are not reset here, so several can appear active at once.
                     label.setActive();
+                }
+                else {
+                    label.setPassive();
                 }
             }
         }

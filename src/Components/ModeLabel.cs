@@ -29,13 +29,11 @@ namespace MicroStudioF.Components
             Thickness margin = m_label.Margin;
             margin.Left = 20;
             m_label.Margin = margin;
-            // Registered on both the label and this grid; a press on the label tunnels through
-            // both, so OnModeClick fires twice.
-            m_label.PreviewMouseLeftButtonDown += ModeLabel_PreviewMouseLeftButtonDown;
-
             this.Children.Add(m_label);
 
             this.Background = Brushes.Transparent;
+            // Registered on this grid alone; a press on the label tunnels through it, so
+            // OnModeClick fires once.
             this.PreviewMouseLeftButtonDown += ModeLabel_PreviewMouseLeftButtonDown;
         }
 
