@@ -696,12 +696,12 @@ namespace MicroStudioF
             // Setting font sizes
             m_textSize = (m_screenResolution.Width / 100);
 
-            Resources["labelOptionsHeaderTextSize"] = (Double)(2 * m_textSize);
-            Resources["labelHeaderTextSize"] = (Double)(1.5 * m_textSize);
-            Resources["labelTextSize"] = (Double)(1.1 * m_textSize);
-            Resources["buttonTextSize"] = (Double)(1.0 * m_textSize);
-            Resources["defaultTextSize"] = (Double)(1.5 * m_textSize);
-            Resources["labelMinMaxTextSize"] = (Double)(3 * m_textSize);
+            Resources["labelOptionsHeaderTextSize"] = 2 * m_textSize;
+            Resources["labelHeaderTextSize"] = 1.5 * m_textSize;
+            Resources["labelTextSize"] = 1.1 * m_textSize;
+            Resources["buttonTextSize"] = 1.0 * m_textSize;
+            Resources["defaultTextSize"] = 1.5 * m_textSize;
+            Resources["labelMinMaxTextSize"] = 3 * m_textSize;
 
             lblMeasuredValue.FontSize = m_screenResolution.Height / 5;
             lblSWVersion.FontSize = m_textSize;
@@ -1218,7 +1218,7 @@ namespace MicroStudioF
                 columnName = Convert.ToChar(65 + modulo).ToString() + columnName;
                 // Subtracting the digit before dividing keeps exact multiples of 26 from producing
                 // an extra leading letter, e.g. 52 gives "AZ", not "BZ".
-                dividend = (int)((dividend - modulo) / 26);
+                dividend = (dividend - modulo) / 26;
             }
             return columnName;
         }
