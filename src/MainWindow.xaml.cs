@@ -337,9 +337,7 @@ namespace MicroStudioF
 
                 // The sensor threshold is cut to the same active-pixel window as each profile in
                 // m_sensor_OnProfileRecieve, so both arrays line up index for index.
-                var profileThreshold = m_sensor.THRProfileX;
-                var thresholds = profileThreshold.Skip(m_xmlConf.SIGNAL.FirstActivePix).Take(m_xmlConf.SIGNAL.NumActivePix).ToArray();
-                graphProfile.Threshold = thresholds;
+                graphProfile.Threshold = m_sensor.THRProfileX.Skip(m_xmlConf.SIGNAL.FirstActivePix).Take(m_xmlConf.SIGNAL.NumActivePix).ToArray();
 
                 // Header tab clicks are only enabled while connected; setControlsDefaults and
                 // disconnectionDefaults remove the same handlers.
@@ -1369,9 +1367,8 @@ namespace MicroStudioF
             if (!m_xmlConf.SIGNAL_READ)
             {
                 // Set lblHeaderDistance to lblHeaderProfile column, lblHeaderProfile is hidden
-                var temp_col = Grid.GetColumn(lblHeaderProfile);
                 lblHeaderProfile.Visibility = System.Windows.Visibility.Hidden;
-                Grid.SetColumn(lblHeaderDistance, temp_col);
+                Grid.SetColumn(lblHeaderDistance, Grid.GetColumn(lblHeaderProfile));
             }
             else
             {
@@ -1435,9 +1432,8 @@ namespace MicroStudioF
 
         private double units_toIN(int _value)
         {
-            double temp = units_toMM(_value);
             // 25.4 mm per inch, so 60 mm shows as 2.3622 in.
-            return temp / 25.4;
+            return units_toMM(_value) / 25.4;
         }
 
         private int units_fromMM(double _value)
@@ -1449,8 +1445,7 @@ namespace MicroStudioF
 
         private int units_fromIN(double _value)
         {
-            double mms = _value * 25.4;
-            return units_fromMM(mms);
+            return units_fromMM(_value * 25.4);
         }
 
         #endregion
